@@ -98,6 +98,7 @@ namespace Common.ExternalFidelity
             {                
                 ArdWalletLoginRequest request = new ArdWalletLoginRequest
                 {
+                    Uri = LOGINURI,
                     email = _username,
                     password = _password
                 };
@@ -126,6 +127,7 @@ namespace Common.ExternalFidelity
             {
                 ArdWalletTokenRefreshRequest request = new ArdWalletTokenRefreshRequest
                 {
+                   Uri = REFRESHTOKENURI,
                    refreshToken = _jwtAccessToken.refreshToken
                 };
 
@@ -157,6 +159,7 @@ namespace Common.ExternalFidelity
                 
                 ArdWalletReadRequest request = new ArdWalletReadRequest
                 {
+                    Uri = READWALLETURI,
                     key = keyRead
                 };
 
@@ -181,6 +184,7 @@ namespace Common.ExternalFidelity
                     await RefreshTokenAsync();
                 }               
                 
+                request.Uri = WRITETICKETURI;
                 return await this.PostAsync<ArdWalletWriteTicketResponse, ArdWalletWriteTicketRequest>(request);                
             }
             catch(Exception ex)
