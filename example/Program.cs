@@ -1,4 +1,6 @@
+using Common.ExternalFidelity;
 using FidelityEngineManager.PromoShops;
+using StandardHelper.Models.ArdWallet;
 using System;
 using System.Diagnostics;
 using System.Text.Json;
@@ -14,6 +16,7 @@ namespace Example
     {
         private const string ENDPOINT = "http://127.0.0.1:5080";
         private const string SOCIETY = "1001", PASSWORD = "Pwd1001", CARD = "C0001";
+        private const string WALLETHOST = "localhost:5443", WALLET = "W0001";
 
         public static async Task Main()
         {
@@ -25,6 +28,13 @@ namespace Example
             Print("AssignPoint", await PromoShopManager.AssignPoint(ENDPOINT, SOCIETY, CARD, PASSWORD, 1, 42, 37.40));
             Print("GetCustomerPoint", await PromoShopManager.GetCustomerPoint(ENDPOINT, SOCIETY, CARD, PASSWORD));
             Print("ConsumePointOrGiftCard", await PromoShopManager.ConsumePointOrGiftCard(ENDPOINT, SOCIETY, PASSWORD, "8000000000017", false, 30, 1, 42, CARD));
+
+            ArdWalletManager wallet = ArdWalletManager.Instance(WALLETHOST, "till@shop.example", "Till-Secret-1");
+            Print("LoginAsync", await wallet.LoginAsync());
+            Print("ReadCode", await wallet.ReadCode(WALLET));
+            Print("SendTicket", await wallet.SendTicket(new ArdWalletWriteTicketRequest { key = WALLET, total = 12.30 }));
+            Print("ReadCode", await wallet.ReadCode(WALLET));
+            Print("RefreshTokenAsync", await wallet.RefreshTokenAsync());
         }
 
         private static void Print(string call, object response)

@@ -7,6 +7,8 @@ namespace FidelityServices
         public List<Society> societies { get; set; }
         public List<Card> cards { get; set; }
         public List<Voucher> vouchers { get; set; }
+        public List<User> users { get; set; }
+        public List<Wallet> wallets { get; set; }
     }
 
     public class Society
@@ -34,5 +36,17 @@ namespace FidelityServices
         public string ean { get; set; }
         public double residuo { get; set; }
         public double spesa_minima { get; set; }
+    }
+
+    public class User
+    {
+        public string email { get; set; }
+        public string password { get; set; }
+    }
+
+    public class Wallet
+    {
+        public string key { get; set; }
+        public double balance { get; set; }
     }
 }

@@ -28,6 +28,7 @@ namespace FidelityServices
 
             Data data = JsonSerializer.Deserialize<Data>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
             PointsService.Map(app, data);
+            WalletService.Map(app, data);
             return app;
         }
     }

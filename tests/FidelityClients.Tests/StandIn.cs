@@ -1,5 +1,6 @@
 using FidelityServices;
 using Microsoft.AspNetCore.Builder;
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
@@ -16,11 +17,17 @@ namespace FidelityClients.Tests
 
         public string PointsEndpoint { get; private set; }
 
+        /// <summary>
+        /// The wallet's host, by the name localhost that the development certificate carries.
+        /// </summary>
+        public string WalletHost { get; private set; }
+
         public async Task InitializeAsync()
         {
-            _app = Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            _app = Program.Build(new[] { "--urls", "http://127.0.0.1:0;https://127.0.0.1:0" });
             await _app.StartAsync();
             PointsEndpoint = _app.Urls.First(u => u.StartsWith("http:"));
+            WalletHost = "localhost:" + new Uri(_app.Urls.First(u => u.StartsWith("https:"))).Port;
         }
 
         public async Task DisposeAsync()
