@@ -6,8 +6,8 @@ using System.Text;
 namespace FidelityServices
 {
     /// <summary>
-    /// The four calls of the points service. The client lower-cases the whole URI, so codes are
-    /// looked up without regard to case, and the signature is checked with the stored codes.
+    /// The four calls of the points service. Codes are looked up without regard to case, and the
+    /// signature is checked with the stored codes.
     /// </summary>
     public static class PointsService
     {

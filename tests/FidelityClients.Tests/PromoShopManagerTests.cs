@@ -1,5 +1,6 @@
 using FidelityEngineManager.PromoShops;
 using FidelityEngineManager.PromoShops.Model;
+using System.Globalization;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -34,6 +35,9 @@ namespace FidelityClients.Tests
         [Fact]
         public async Task PointsForReceiptMoveBothBalances()
         {
+            // A till set to a comma-decimal culture still sends and reads amounts and dates as the
+            // service writes them.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             double card = (await PromoShopManager.GetCustomerPoint(_endpoint, "1002", "C0002", "Pwd1002")).saldo_cliente;
             double society = (await PromoShopManager.GetSocietyPoint(_endpoint, "1002", "Pwd1002")).saldo;
 

@@ -1,5 +1,6 @@
 using FidelityEngineManager.PromoShops.Model;
 using System;
+using System.Globalization;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
@@ -46,7 +47,7 @@ namespace FidelityEngineManager.PromoShops
                 {
                     // JsonElement.ToString gives a number's raw text or a string's value, so both
                     // 12.5 and "12.5" parse.
-                    getCustomerPointResponse.saldo_cliente = double.Parse(saldo_cliente.ToString().Trim());
+                    getCustomerPointResponse.saldo_cliente = double.Parse(saldo_cliente.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("cluster", out JsonElement cluster))
@@ -82,11 +83,11 @@ namespace FidelityEngineManager.PromoShops
                 uri += "&card=" + card;
                 // Date and time are joined by an already encoded space; the time uses the 24-hour
                 // clock.
-                uri += "&data_ora=" + d.Date.ToString("yyyy-MM-dd") + "%20" + d.ToString("HH:mm:ss");
+                uri += "&data_ora=" + d.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "%20" + d.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 uri += $"&cassa={cash}";
                 uri += $"&scontrino={nTicket}";
                 // Math.Round rounds halves to even, so 2.125 is sent as 2.12 and 7.5 as 7.50.
-                uri += "&importo=" + Math.Round(total, 2).ToString("0.00");
+                uri += "&importo=" + Math.Round(total, 2).ToString("0.00", CultureInfo.InvariantCulture);
                 uri += "&sec=" + getMd5(societyCode, card, password, "", "");
 
                 string res = await sendRequest(uri);
@@ -101,22 +102,22 @@ namespace FidelityEngineManager.PromoShops
 
                 if (root.TryGetProperty("saldo_esercente", out JsonElement saldo_esercente))
                 {
-                    assignPointResponse.saldo_esercente = double.Parse(saldo_esercente.ToString().Trim());
+                    assignPointResponse.saldo_esercente = double.Parse(saldo_esercente.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("saldo_cliente_pre", out JsonElement saldo_cliente_pre))
                 {
-                    assignPointResponse.saldo_cliente_pre = double.Parse(saldo_cliente_pre.ToString().Trim());
+                    assignPointResponse.saldo_cliente_pre = double.Parse(saldo_cliente_pre.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("punti", out JsonElement punti))
                 {
-                    assignPointResponse.punti = double.Parse(punti.ToString().Trim());
+                    assignPointResponse.punti = double.Parse(punti.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("saldo_cliente_post", out JsonElement saldo_cliente_post))
                 {
-                    assignPointResponse.saldo_cliente_post = double.Parse(saldo_cliente_post.ToString().Trim());
+                    assignPointResponse.saldo_cliente_post = double.Parse(saldo_cliente_post.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 return assignPointResponse;
@@ -154,38 +155,38 @@ namespace FidelityEngineManager.PromoShops
 
                 if (root.TryGetProperty("saldo", out JsonElement saldo))
                 {
-                    getSocietyPointResponse.saldo = double.Parse(saldo.ToString().Trim());
+                    getSocietyPointResponse.saldo = double.Parse(saldo.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("soglia", out JsonElement soglia))
                 {
-                    getSocietyPointResponse.soglia = double.Parse(soglia.ToString().Trim());
+                    getSocietyPointResponse.soglia = double.Parse(soglia.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("percentuale", out JsonElement percentuale))
                 {
-                    getSocietyPointResponse.percentuale = double.Parse(percentuale.ToString().Trim());
+                    getSocietyPointResponse.percentuale = double.Parse(percentuale.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("base", out JsonElement base_))
                 {
-                    getSocietyPointResponse.Base = double.Parse(base_.ToString().Trim());
+                    getSocietyPointResponse.Base = double.Parse(base_.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("punti", out JsonElement punti))
                 {
-                    getSocietyPointResponse.punti = double.Parse(punti.ToString().Trim());
+                    getSocietyPointResponse.punti = double.Parse(punti.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("spesa_minima", out JsonElement spesa_minima))
                 {
-                    getSocietyPointResponse.spesa_minima = double.Parse(spesa_minima.ToString().Trim());
+                    getSocietyPointResponse.spesa_minima = double.Parse(spesa_minima.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 // The key is read with this spelling, which differs from the property name.
                 if (root.TryGetProperty("max_erogto_giorno", out JsonElement max_erogto_giorno))
                 {
-                    getSocietyPointResponse.max_erogato_giorno = double.Parse(max_erogto_giorno.ToString().Trim());
+                    getSocietyPointResponse.max_erogato_giorno = double.Parse(max_erogto_giorno.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 return getSocietyPointResponse;
@@ -216,7 +217,7 @@ namespace FidelityEngineManager.PromoShops
                 uri += "?id_azienda=" + societyCode;
                 uri += "&ean=" + giftCard;
                 uri += "&test=" + testChar;
-                uri += "&importo=" + Math.Round(total, 2).ToString("0.00");
+                uri += "&importo=" + Math.Round(total, 2).ToString("0.00", CultureInfo.InvariantCulture);
                 uri += $"&cassa={cashNo}";
                 uri += $"&scontrino={ticketNo}";
                 uri += "&ean_fidelity=" + card;
@@ -241,12 +242,12 @@ namespace FidelityEngineManager.PromoShops
 
                 if (root.TryGetProperty("residuo_pre", out JsonElement residuo_pre))
                 {
-                    consumePointOrGiftCardResponse.residuo_pre = double.Parse(residuo_pre.ToString().Trim());
+                    consumePointOrGiftCardResponse.residuo_pre = double.Parse(residuo_pre.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("residuo_post", out JsonElement residuo_post))
                 {
-                    consumePointOrGiftCardResponse.residuo_post = double.Parse(residuo_post.ToString().Trim());
+                    consumePointOrGiftCardResponse.residuo_post = double.Parse(residuo_post.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (root.TryGetProperty("scalato", out JsonElement scalato))
@@ -256,7 +257,7 @@ namespace FidelityEngineManager.PromoShops
 
                 if (root.TryGetProperty("spesa_minima", out JsonElement spesa_minima))
                 {
-                    consumePointOrGiftCardResponse.spesa_minima = double.Parse(spesa_minima.ToString().Trim());
+                    consumePointOrGiftCardResponse.spesa_minima = double.Parse(spesa_minima.ToString().Trim(), CultureInfo.InvariantCulture);
                 }
 
                 return consumePointOrGiftCardResponse;
@@ -279,7 +280,7 @@ namespace FidelityEngineManager.PromoShops
         {
             try
             {
-                string source = societyCode + giftCard + DateTime.Now.Date.ToString("dd/MM/yyyy") + test + password + card;
+                string source = societyCode + giftCard + DateTime.Now.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + test + password + card;
                 using (MD5 md5 = MD5.Create())
                 {
                     // ASCII encoding turns any non-ASCII character into '?' before hashing.
@@ -308,7 +309,7 @@ namespace FidelityEngineManager.PromoShops
             try
             {
                 HttpClient httpClient = new HttpClient();
-                HttpResponseMessage response = await httpClient.GetAsync(uri.ToLower());
+                HttpResponseMessage response = await httpClient.GetAsync(uri);
                 // A non-success status code throws here and reaches the caller's catch as KO.
                 response.EnsureSuccessStatusCode();
                 return await response.Content.ReadAsStringAsync();
