@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 namespace Example
 {
     /// <summary>
-    /// Calls each job of the clients against the stand-in started with
+    /// Calls each method of the clients against the stand-in started with
     /// dotnet run --project stubs/FidelityServices, with codes from its data.json.
     /// </summary>
     public class Program

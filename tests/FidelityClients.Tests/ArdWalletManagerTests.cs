@@ -8,7 +8,7 @@ using Xunit;
 namespace FidelityClients.Tests
 {
     /// <summary>
-    /// The wallet jobs through ArdWalletManager, against the stand-in and its data.json. Instance is
+    /// The wallet calls through ArdWalletManager, against the stand-in and its data.json. Instance is
     /// created once a process, so every wallet test is in this class. W0001 is only read; receipts
     /// go to W0002.
     /// </summary>

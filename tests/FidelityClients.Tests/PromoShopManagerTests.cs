@@ -7,7 +7,7 @@ using Xunit;
 namespace FidelityClients.Tests
 {
     /// <summary>
-    /// The points jobs through PromoShopManager, against the stand-in and its data.json. Society 1001
+    /// The points calls through PromoShopManager, against the stand-in and its data.json. Society 1001
     /// and card C0001 are only read; points go to card C0002 from society 1002.
     /// </summary>
     public class PromoShopManagerTests : IClassFixture<StandIn>
